@@ -7,13 +7,13 @@ namespace Ixmeno.Pathfinding
 	/// </summary>
 	[Flags] public enum AdjacencyFlags : byte
 	{
-		TopLeft = 1,
-		Top = 2,
-		TopRight = 4,
-		Left = 8,
-		Right = 16,
-		BottomLeft = 32,
-		Bottom = 64,
-		BottomRight = 128,
+		NorthWest = 1,
+		North = 2,
+		NorthEast = 4,
+		West = 8,
+		East = 16,
+		SouthWest = 32,
+		South = 64,
+		SouthEast = 128,
 	}
 }
