@@ -101,7 +101,7 @@ public class WeaponTurret : ShipPartComponent {
 	
 	private float FindDesiredRotation(TargetInfo target) {
 		if (target != null) {
-			Vector2 dirToCorrectedPos = transform.parent.InverseTransformPoint(target.GetCorrectedPos(this));
+			Vector2 dirToCorrectedPos = transform.parent.InverseTransformPoint(target.GetCorrectedPos(this)) - transform.localPosition;
 			return Mathf.Atan2(dirToCorrectedPos.y, dirToCorrectedPos.x) * 180.0f / (float)Math.PI;
 		}
 		return _naturalRotation;
@@ -172,7 +172,7 @@ public class WeaponTurret : ShipPartComponent {
 	}
 	
 	private bool IsTargetInArc(Vector2 correctedTargetPos) {
-		Vector2 dirToTarget = transform.parent.InverseTransformPoint(correctedTargetPos);
+		Vector2 dirToTarget = transform.parent.InverseTransformPoint(correctedTargetPos) - transform.localPosition;
 		float targetRotation = Mathf.Atan2(dirToTarget.y, dirToTarget.x) * 180.0f / (float)Math.PI;
 		return Mathf.Abs(Mathf.DeltaAngle(_naturalRotation, targetRotation)) <= RotationArc / 2;
 	}
