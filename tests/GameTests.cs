@@ -92,7 +92,16 @@ public class GameTests
                 nearest = Math.Min(nearest, ((Vector2)(bullet.transform.position - asteroid.transform.position)).magnitude);
         }
         Assert.True(nearest < 0.3f, "the bullet passed " + nearest + " from the asteroid");
-        Assert.True(Turret(ship).Part.CurAmmo < 20);
+    }
+
+    [Fact]
+    public void TurretFiresAtAnEnemyShipsParts()
+    {
+        WeaponTurret turret = Turret(StartSimulator());
+        Ship.Load(ShipFile, GameLogic.Current.PartPrefabs, 20).transform.position = new Vector3(5, 4, 0);
+        Run("frames 80");
+        Assert.True(turret.Part.CurAmmo < 20);
+        Assert.InRange(turret.transform.localEulerAngles.z, 35, 55);
     }
 
     [Theory]
