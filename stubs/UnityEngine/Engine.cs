@@ -115,7 +115,6 @@ namespace UnityEngine
 
     public enum RPCMode
     {
-        Others,
         All
     }
 
@@ -125,8 +124,6 @@ namespace UnityEngine
 
         public void RPC(string name, RPCMode mode, params object[] args)
         {
-            if (mode != RPCMode.All)
-                return;
             foreach (Component component in gameObject.components.ToList())
             {
                 MethodInfo method = PlayerLoop.Message(component.GetType(), name);

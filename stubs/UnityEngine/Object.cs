@@ -126,7 +126,7 @@ namespace UnityEngine
         public Transform transform => gameObject.transform;
         public Rigidbody rigidbody => GetComponent<Rigidbody>();
         public NetworkView networkView => GetComponent<NetworkView>();
-        public override string name { get => gameObject.name; set => gameObject.name = value; }
+        public override string name => gameObject.name;
         public T GetComponent<T>() where T : Component => gameObject.GetComponent<T>();
     }
 
