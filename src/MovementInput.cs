@@ -51,9 +51,9 @@ public class MovementInput : ShipPartComponent
         if (MoveTo == null)
         {
             MoveTo = (Transform)Instantiate(MoveToPrefab);
+            MoveTo.parent = _moveToParent;
             MoveTo.localPosition = Vector3.zero;
             MoveTo.localRotation = Quaternion.identity;
-            MoveTo.parent = _moveToParent;
             foreach (ShipPart part in Ship.Parts)
                 part.AddMoveShadow();
         }

@@ -59,6 +59,19 @@ public class GameTests
     }
 
     [Fact]
+    public void ShipTurnedBeforeItsMoveToMarkerIsMadeHoldsItsHeading()
+    {
+        Input.HoldMouseButton(1, false);
+        Simulator.Start(ShipFile);
+        Run("frames 1");
+        Ship ship = GameLogic.Current.PlayerShip;
+        ship.transform.eulerAngles = new Vector3(0, 0, 90);
+        Run("frames 200");
+        Assert.Equal(90, ship.MovementInput.MoveTo.eulerAngles.z, 0);
+        Assert.Equal(90, ship.transform.eulerAngles.z, 0);
+    }
+
+    [Fact]
     public void ReticleStandsOnTheTargetAndHidesWithoutOne()
     {
         Ship ship = StartSimulator();

@@ -12,11 +12,12 @@ public class PathfindingTests
     class Recorder : IPathfinder<ColRow>
     {
         public int Calls;
+        public IPathfinder<ColRow> Inner;
 
         public IPath<ColRow> FindShortestPath(ColRow start, ColRow end)
         {
             Calls++;
-            return null;
+            return Inner == null ? null : Inner.FindShortestPath(start, end);
         }
     }
 
@@ -119,6 +120,19 @@ public class PathfindingTests
         while (!walk.IsFinished)
             walk.GetNextNode();
         Assert.Equal(paths.End, walk.CurrentNode);
+    }
+
+    [Fact]
+    public void CoarseWrapperReroutesOnceARegionOnALongWalk()
+    {
+        MapPaths paths = new MapPaths(new[] { "S......................E" }, false);
+        Recorder grid = new Recorder { Inner = paths.AStar };
+        IPath<ColRow> walk = new CoarseGridPathfinderWrapper(paths.Passable, GridTools.CreateAdjacencyGrid(paths.Passable, false), false, new ColRow(4, 4), grid,
+            new AStarPathfinder<CoarseGridPathfinderWrapper.CoarseNode>(CoarseGridPathfinderWrapper.CoarseNodeProvider)).FindShortestPath(paths.Start, paths.End);
+        while (!walk.IsFinished)
+            walk.GetNextNode();
+        Assert.Equal(paths.End, walk.CurrentNode);
+        Assert.Equal(4, grid.Calls);
     }
 
     [Fact]

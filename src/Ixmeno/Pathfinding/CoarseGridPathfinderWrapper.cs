@@ -361,6 +361,7 @@ namespace Ixmeno.Pathfinding
 					_prevCoarseNode = _coarsePath.CurrentNode;
 					_coarsePath.GetNextNode();
 					coarseWasChanged = true;
+					prevInCoarse = _owner.CellToCoarseNode(_prevCoarseNode.Location);
 				}
 
 				if (coarseWasChanged) {
