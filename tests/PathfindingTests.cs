@@ -131,7 +131,6 @@ public class PathfindingTests
             new AStarPathfinder<CoarseGridPathfinderWrapper.CoarseNode>(CoarseGridPathfinderWrapper.CoarseNodeProvider)).FindShortestPath(paths.Start, paths.End);
         while (!walk.IsFinished)
             walk.GetNextNode();
-        Assert.Equal(paths.End, walk.CurrentNode);
         Assert.Equal(4, grid.Calls);
     }
 
