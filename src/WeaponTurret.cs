@@ -51,7 +51,7 @@ public class WeaponTurret : ShipPartComponent {
 		if (_reloadTimeRemaining <= 0 && AmmoUsedPerShot <= Part.CurAmmo
 			&& (_curTarget != null || (GameLogic.Current != null && GameLogic.Current.AutoFire))) {
 			if (Mathf.Abs(Mathf.DeltaAngle(desiredRotation, euler.z)) <= FireAngleThreshold) {
-				float spawnAngleRads = BulletSpawn.eulerAngles.z * ((float) Math.PI / 180.0f);
+				float spawnAngleRads = BulletSpawn.eulerAngles.z * Mathf.Deg2Rad;
 				Vector2 turretBulletSpeed = InitialBulletVelocity * new Vector2(Mathf.Cos(spawnAngleRads), Mathf.Sin(spawnAngleRads));
 				Vector2 shipPointVelocity = (Ship.rigidbody != null) ? (Vector2)Ship.rigidbody.GetPointVelocity(BulletSpawn.position) : Vector2.zero;
 				Vector3 bulletVelocity = turretBulletSpeed + shipPointVelocity;
@@ -102,7 +102,7 @@ public class WeaponTurret : ShipPartComponent {
 	private float FindDesiredRotation(TargetInfo target) {
 		if (target != null) {
 			Vector2 dirToCorrectedPos = transform.parent.InverseTransformPoint(target.GetCorrectedPos(this)) - transform.localPosition;
-			return Mathf.Atan2(dirToCorrectedPos.y, dirToCorrectedPos.x) * 180.0f / (float)Math.PI;
+			return Mathf.Atan2(dirToCorrectedPos.y, dirToCorrectedPos.x) * Mathf.Rad2Deg;
 		}
 		return _naturalRotation;
 	}
@@ -173,7 +173,7 @@ public class WeaponTurret : ShipPartComponent {
 	
 	private bool IsTargetInArc(Vector2 correctedTargetPos) {
 		Vector2 dirToTarget = transform.parent.InverseTransformPoint(correctedTargetPos) - transform.localPosition;
-		float targetRotation = Mathf.Atan2(dirToTarget.y, dirToTarget.x) * 180.0f / (float)Math.PI;
+		float targetRotation = Mathf.Atan2(dirToTarget.y, dirToTarget.x) * Mathf.Rad2Deg;
 		return Mathf.Abs(Mathf.DeltaAngle(_naturalRotation, targetRotation)) <= RotationArc / 2;
 	}
 	
