@@ -223,9 +223,9 @@ namespace Ixmeno.Pathfinding
 		private static bool[,] CopyPassability(IntRect copyRect, bool[,] passability)
 		{
 			var copy = new bool[copyRect.Width, copyRect.Height];
-			for (var index = copyRect.Bottom; index < copyRect.Top && index < passability.GetLength(1); index++) {
-				for (var index2 = copyRect.Left; index2 < copyRect.Right && index2 < passability.GetLength(0); index2++) {
-					copy[index2 - copyRect.X, index - copyRect.Y] = passability[index2, index];
+			for (var row = copyRect.Bottom; row < copyRect.Top && row < passability.GetLength(1); row++) {
+				for (var column = copyRect.Left; column < copyRect.Right && column < passability.GetLength(0); column++) {
+					copy[column - copyRect.X, row - copyRect.Y] = passability[column, row];
 				}
 			}
 			return copy;
