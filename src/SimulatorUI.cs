@@ -14,9 +14,9 @@ public class SimulatorUI : OrderedBehavior
         {
             PartManager pm = GameLogic.Current.PlayerShip.Parts;
             ColRow colRow = GameLogic.Current.PlayerShip.ColRowAtScreenPoint(Input.mousePosition);
-            ShipPart parts = pm.GetPartAt(colRow);
-            if (parts != null)
-                parts.OnDamage(parts.HitPoints);
+            ShipPart part = pm.GetPartAt(colRow);
+            if (part != null)
+                part.OnDamage(part.HitPoints);
 		}
     }
     public void OnGUI()
@@ -28,10 +28,10 @@ public class SimulatorUI : OrderedBehavior
         }
         GUILayout.Label("Living People: " + Person.AllPeople.Count);
         GUILayout.Label("Dead People: " + DeadPerson.AllDeadPeople.Count);
-        bool enabled = GUILayout.Toggle(GameLogic.Current.EnableTraffic, "Enable Traffic");
-        if (enabled != GameLogic.Current.EnableTraffic)
+        bool enableTraffic = GUILayout.Toggle(GameLogic.Current.EnableTraffic, "Enable Traffic");
+        if (enableTraffic != GameLogic.Current.EnableTraffic)
         {
-            GameLogic.Current.EnableTraffic = enabled;
+            GameLogic.Current.EnableTraffic = enableTraffic;
             GameLogic.Current.ShotsFired = 0;
             GameLogic.Current.StartTime = Time.time;
         }
